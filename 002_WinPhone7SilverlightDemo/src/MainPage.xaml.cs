@@ -3,12 +3,29 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Microsoft.Phone.Controls;
 using Microsoft.Devices;
 
 namespace WinPhone7SilverlightDemo
 {
+    /// <summary>
+    /// Plain data item; the constructor stores both strings as given, without null checks.
+    /// </summary>
+    public class Chair
+    {
+        public string ChairName { get; set; }
+        public string Picture { get; set; }
+
+        public Chair(string chairName, string picture)
+        {
+            ChairName = chairName;
+            Picture = picture;
+        }
+    }
+
     public partial class MainPage : PhoneApplicationPage
     {
         private const int SUBTLE_VIBRATE_FEEDBACK_MS = 40;
