@@ -39,14 +39,14 @@ namespace WinPhone7XNADemo.Tests
         /// <summary>Puts the icon one pixel from the left wall, moving into it.</summary>
         private static void PushIntoLeftWall(GameRunner run)
         {
-            run.SetPosition("floatingIconPosition", IconHalfWidth(run) + 1, 200);
+            run.Set("floatingIconPosition", new Vector2(IconHalfWidth(run) + 1, 200));
             run.Set("yVelocity", 5.0);
             run.Frames(1);
         }
 
         private static void RestInMiddle(GameRunner run, int frames)
         {
-            run.SetPosition("floatingIconPosition", 200, 200);
+            run.Set("floatingIconPosition", new Vector2(200, 200));
             run.Set("xVelocity", 0.0);
             run.Set("yVelocity", 0.0);
             run.Frames(frames);
@@ -58,7 +58,7 @@ namespace WinPhone7XNADemo.Tests
             var run = new GameRunner();
             int splashFrames = GameRunner.Constant("SPLASH_SCREEN_FRAMES");
             int instructionsFrames = GameRunner.Constant("INSTRUCTIONS_FRAMES");
-            Vector2 start = run.Position("floatingIconPosition");
+            Vector2 start = run.Get<Vector2>("floatingIconPosition");
             Tilt(run, 1, 1);
 
             run.Frames(splashFrames - 1);
@@ -69,12 +69,12 @@ namespace WinPhone7XNADemo.Tests
 
             run.Frames(instructionsFrames);
             Assert.True(run.Get<bool>("instructionsShowing"));
-            Assert.Equal(start, run.Position("floatingIconPosition"));
+            Assert.Equal(start, run.Get<Vector2>("floatingIconPosition"));
             run.Frames(1);
             Assert.False(run.Get<bool>("instructionsShowing"));
 
             run.Frames(1);
-            Assert.NotEqual(start, run.Position("floatingIconPosition"));
+            Assert.NotEqual(start, run.Get<Vector2>("floatingIconPosition"));
         }
 
         [Fact]
@@ -82,13 +82,13 @@ namespace WinPhone7XNADemo.Tests
         {
             var run = new GameRunner();
             run.SkipToPlay();
-            Vector2 start = run.Position("floatingIconPosition");
+            Vector2 start = run.Get<Vector2>("floatingIconPosition");
             Tilt(run, 1, 0.5);
             run.Frames(1);
 
             // Level 1 gains tilt x (0.2 + 0.2) a frame: device X moves screen Y up, device Y
             // moves screen X left.
-            Vector2 moved = run.Position("floatingIconPosition");
+            Vector2 moved = run.Get<Vector2>("floatingIconPosition");
             Assert.Equal(start.Y - 0.4, moved.Y, 4);
             Assert.Equal(start.X - 0.2, moved.X, 4);
             Assert.Equal(0.6, run.Get<double>("pixelsTraveled"), 4);
@@ -106,7 +106,7 @@ namespace WinPhone7XNADemo.Tests
                 run.SkipToPlay();
                 PushIntoLeftWall(run);
 
-                Assert.Equal(IconHalfWidth(run), run.Position("floatingIconPosition").X);
+                Assert.Equal(IconHalfWidth(run), run.Get<Vector2>("floatingIconPosition").X);
                 Assert.Equal(-0.8 * 5 * 0.9942, run.Get<double>("yVelocity"), 6);
                 Assert.Equal(75, run.Get<long>("score"));
                 Assert.Equal("1", run.Statistics["Walls Hit"]);
@@ -139,10 +139,10 @@ namespace WinPhone7XNADemo.Tests
             Assert.Equal(50, run.Get<long>("score"));
 
             // The bottom wall is on the other axis: it costs at once and reverses xVelocity.
-            run.SetPosition("floatingIconPosition", 200, 480 - IconHalfWidth(run) - 1);
+            run.Set("floatingIconPosition", new Vector2(200, 480 - IconHalfWidth(run) - 1));
             run.Set("xVelocity", -5.0);
             run.Frames(1);
-            Assert.Equal(480 - IconHalfWidth(run), run.Position("floatingIconPosition").Y);
+            Assert.Equal(480 - IconHalfWidth(run), run.Get<Vector2>("floatingIconPosition").Y);
             Assert.Equal(0.8 * 5 * 0.9942, run.Get<double>("xVelocity"), 6);
             Assert.Equal(25, run.Get<long>("score"));
             Assert.Equal("3", run.Statistics["Walls Hit"]);
@@ -153,9 +153,9 @@ namespace WinPhone7XNADemo.Tests
         {
             var run = new GameRunner();
             run.SkipToPlay();
-            Vector2 icon = run.Position("floatingIconPosition");
+            Vector2 icon = run.Get<Vector2>("floatingIconPosition");
             run.Set("random", new DrawnPositions((int)icon.X + 40, (int)icon.Y + 40, 100, 400));
-            run.SetPosition("starImagePosition", icon.X, icon.Y);
+            run.Set("starImagePosition", icon);
             run.Frames(1);
 
             Assert.Equal(150, run.Get<long>("score"));
@@ -163,10 +163,10 @@ namespace WinPhone7XNADemo.Tests
             Assert.Equal(1, run.Get<int>("level"));
             // The star goes back more than 3 x overlapDistance (3 x 32) away on some axis: a spot
             // 40 pixels off on both axes is drawn again.
-            Assert.Equal(new Vector2(100, 400), run.Position("starImagePosition"));
+            Assert.Equal(new Vector2(100, 400), run.Get<Vector2>("starImagePosition"));
 
             run.Set("starsCollected", 2);
-            run.SetPosition("starImagePosition", icon.X, icon.Y);
+            run.Set("starImagePosition", icon);
             run.Frames(1);
             Assert.Equal("3", run.Statistics["Stars Collected"]);
             Assert.Equal(2, run.Get<int>("level"));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Microsoft.Xna.Framework;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -27,30 +26,25 @@ namespace WinPhone7XNADemo.Tests
             Game.RunOneFrame();
         }
 
+        private static FieldInfo Field(string name)
+        {
+            return typeof(Game1).GetField(name, Members);
+        }
+
         public static int Constant(string name)
         {
-            return (int)typeof(Game1).GetField(name, Members).GetValue(null);
+            return (int)Field(name).GetValue(null);
         }
 
         public T Get<T>(string name)
         {
-            return (T)Convert.ChangeType(typeof(Game1).GetField(name, Members).GetValue(Game), typeof(T));
+            return (T)Convert.ChangeType(Field(name).GetValue(Game), typeof(T));
         }
 
         public void Set(string name, object value)
         {
-            var field = typeof(Game1).GetField(name, Members);
+            var field = Field(name);
             field.SetValue(Game, field.FieldType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, field.FieldType));
-        }
-
-        public Vector2 Position(string name)
-        {
-            return (Vector2)typeof(Game1).GetField(name, Members).GetValue(Game);
-        }
-
-        public void SetPosition(string name, float x, float y)
-        {
-            typeof(Game1).GetField(name, Members).SetValue(Game, new Vector2(x, y));
         }
 
         public object Call(string name, params object[] arguments)
