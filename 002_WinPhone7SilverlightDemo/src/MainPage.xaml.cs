@@ -31,12 +31,6 @@ namespace WinPhone7SilverlightDemo
         private const int SUBTLE_VIBRATE_FEEDBACK_MS = 40;
         private const int STRONG_VIBRATE_FEEDBACK_MS = 100;
 
-        /// <summary>
-        /// Bounds for the pause after randomizing, in milliseconds.
-        /// </summary>
-        private const int MIN_SLEEP_MS = 500;
-        private const int MAX_SLEEP_MS = 1500;
-
         private bool isCurrentConfigRandom = false;
         private static VibrateController vibrateController;
 
@@ -108,9 +102,6 @@ namespace WinPhone7SilverlightDemo
             // inclusive with the slider as declared.
             BackgroundOpacity.Value =                    randomizer.Next((int)BackgroundOpacity.Minimum,
                                                                          (int)BackgroundOpacity.Maximum + 1);
-            
-            // Next(1000) returns 0 to 999, so the pause lasts 500 to 1499 ms.
-            System.Threading.Thread.Sleep(MIN_SLEEP_MS + randomizer.Next(MAX_SLEEP_MS - MIN_SLEEP_MS));
 
             // REMEMBER that this flag was set
             isCurrentConfigRandom = true;
