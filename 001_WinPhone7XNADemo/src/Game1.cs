@@ -146,14 +146,13 @@ namespace WinPhone7XNADemo
             level = 1;
             // The world rectangle is portrait (480 wide, 800 tall) while the screen is landscape,
             // so screen X is measured against world.Height and screen Y against world.Width.
-            // INSTRUCTIONS_FRAMES (150) is used here only as a pixel offset: with centre (240,
-            // 400) the icon starts at (550, 90).
-            floatingIconPosition.X = world.Center.Y + INSTRUCTIONS_FRAMES;
-            floatingIconPosition.Y = world.Center.X - INSTRUCTIONS_FRAMES;
-            starImagePosition.X = world.Center.Y + INSTRUCTIONS_FRAMES;
+            // With centre (240, 400) the icon starts at (550, 90).
+            floatingIconPosition.X = world.Center.Y + 150;
+            floatingIconPosition.Y = world.Center.X - 150;
+            starImagePosition.X = world.Center.Y + 150;
             // The star starts 300 pixels below the icon on the screen, which is more than
             // overlapDistance for small textures, so it is not collected on the first frame.
-            starImagePosition.Y = world.Center.X + INSTRUCTIONS_FRAMES;
+            starImagePosition.Y = world.Center.X + 150;
             xAccel = 0.0;
             yAccel = 0.0;
             xVelocity = 0.0;
@@ -249,8 +248,7 @@ namespace WinPhone7XNADemo
                 // some axis; if the playfield cannot fit that gap it never ends.
                 starImagePosition.X = random.Next(starImage.Width, world.Height - starImage.Width);
                 starImagePosition.Y = random.Next(starImage.Height, world.Width - starImage.Height);
-                // WALL_HIT_MIN_FRAME_DELTA (3) is used here only as a distance multiplier.
-                acceptablePosition = !AreImagesOverlappingWithinDistance(WALL_HIT_MIN_FRAME_DELTA * overlapDistance);
+                acceptablePosition = !AreImagesOverlappingWithinDistance(3 * overlapDistance);
             }
         }
 
