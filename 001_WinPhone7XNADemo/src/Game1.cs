@@ -19,7 +19,7 @@ namespace WinPhone7XNADemo
         private const double TIER_1_TILT_FACTOR = 0.2;
         private const double TIER_2_TILT_FACTOR = 0.6;
         private const double TIER_3_TILT_FACTOR = 1.0;
-        private const double TIER_1_LAST_LEVEL = 5;
+        private const int TIER_1_LAST_LEVEL = 5;
         private const int TIER_2_LAST_LEVEL = 12;
         private const double WALL_BOUNCE_SLOWDOWN_FACTOR = 0.8;
         private const int STARS_PER_LEVEL = 3;
@@ -292,16 +292,16 @@ namespace WinPhone7XNADemo
         {
             if (level <= TIER_1_LAST_LEVEL)
             {
-                return (double)level * TIER_1_TILT_FACTOR;
+                return level * TIER_1_TILT_FACTOR;
             }
             else if (level <= TIER_2_LAST_LEVEL)
             {
                 // The speed-up is continuous across tiers: level 5 gives 1.0 (5 x 0.2), level 6
                 // gives 1.6 and level 12 gives 5.2. Level 13 then gives 6.2, gaining 1.0 per level
                 // after that.
-                return 1.0 + TIER_2_TILT_FACTOR * ((double)level - TIER_1_LAST_LEVEL); 
+                return 1.0 + TIER_2_TILT_FACTOR * (level - TIER_1_LAST_LEVEL); 
             }
-            else return 1.0 + TIER_2_TILT_FACTOR * (TIER_2_LAST_LEVEL - TIER_1_LAST_LEVEL) + TIER_3_TILT_FACTOR * ((double)level - TIER_2_LAST_LEVEL);
+            else return 1.0 + TIER_2_TILT_FACTOR * (TIER_2_LAST_LEVEL - TIER_1_LAST_LEVEL) + TIER_3_TILT_FACTOR * (level - TIER_2_LAST_LEVEL);
         }
 
         private void HandleWallInteractions()
