@@ -89,13 +89,13 @@ namespace WinPhone7SilverlightDemo
         {
             // This requires the resource to be a SolidColorBrush. Otherwise the as cast gives null
             // and reading Color throws.
-            var result = Application.Current.Resources["PhoneBackgroundBrush"] as SolidColorBrush;
+            var backgroundBrush = Application.Current.Resources["PhoneBackgroundBrush"] as SolidColorBrush;
 
             Dictionary<string, string> theme = new Dictionary<string, string>();
 
             // Only opaque white (255, 255, 255, 255) counts as Light. Every other colour reports
             // Dark.
-            theme.Add("Phone Theme", result.Color == Color.FromArgb(255, 255, 255, 255) ? "Light" : "Dark");
+            theme.Add("Phone Theme", backgroundBrush.Color == Color.FromArgb(255, 255, 255, 255) ? "Light" : "Dark");
 
             return theme;
         }
