@@ -101,11 +101,11 @@ namespace WinPhone7SilverlightDemo
         }
 
         /// <summary>
-        /// Both back buttons give the same 40 ms vibration as MainPage's subtle feedback.
+        /// Both back buttons give MainPage's subtle vibration feedback.
         /// </summary>
         private static void LogBackButtonClick(string WhichButton)
         {
-            MainPage.PerformVibrate(40);
+            MainPage.PerformVibrate(MainPage.SUBTLE_VIBRATE_FEEDBACK_MS);
         }
 
         /// <summary>

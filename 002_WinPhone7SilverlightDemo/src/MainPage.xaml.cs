@@ -28,7 +28,7 @@ namespace WinPhone7SilverlightDemo
 
     public partial class MainPage : PhoneApplicationPage
     {
-        private const int SUBTLE_VIBRATE_FEEDBACK_MS = 40;
+        public const int SUBTLE_VIBRATE_FEEDBACK_MS = 40;
         private const int STRONG_VIBRATE_FEEDBACK_MS = 100;
 
         private bool isCurrentConfigRandom = false;
